@@ -59,6 +59,18 @@ namespace ASCOM.SkyAlert.Tests
             driver.Dispose();
         }
 
+        [Fact]
+        public void RegisterKeepsTheDescriptionAndUnregisterRemovesIt()
+        {
+            using (Profile profile = new Profile { DeviceType = "ObservingConditions" })
+            {
+                ObservingConditions.RegisterASCOM(typeof(ObservingConditions));
+                Assert.Equal("SkyAlert Observing Conditions", profile.GetValue(ObservingConditions.driverID, "", "", null));
+                ObservingConditions.UnregisterASCOM(typeof(ObservingConditions));
+                Assert.Null(profile.GetValue(ObservingConditions.driverID, "", "", null));
+            }
+        }
+
         /// <summary>Opens SetupDialog, fills it in and presses the named button.</summary>
         static void AnswerSetup(IObservingConditions driver, string path, bool trace, string button)
         {
