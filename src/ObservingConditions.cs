@@ -26,6 +26,7 @@ namespace ASCOM.SkyAlert
       private bool connectedState;
       private Util utilities;
       private AstroUtils astroUtilities;
+      private System.Timers.Timer tmrPoll;
       internal static string driverID = "ASCOM.SkyAlert.ObservingConditions";
       private static string driverDescription = "SkyAlert Observing Conditions";
       internal static string traceStateProfileName = "Trace Level";
@@ -186,6 +187,7 @@ namespace ASCOM.SkyAlert
           else
           {
             connectedState = false;
+            tmrPoll.Stop();
               LogMessage("Connected Set", "Disconnecting from file {0}", bwf);
           }
         }
@@ -243,12 +245,12 @@ namespace ASCOM.SkyAlert
       }
 
       /// <summary>
-      /// Reads once, then polls every 15000 ms (15 s).
+      /// Reads once, then polls every 15000 ms (15 s) until Connected is set to false.
       /// </summary>
       public void start()
       {
           this.parseData();
-          System.Timers.Timer tmrPoll = new System.Timers.Timer();
+          tmrPoll = new System.Timers.Timer();
           tmrPoll.Elapsed += new ElapsedEventHandler(timerPoll_Elapsed);
           tmrPoll.Interval = 15000;
           tmrPoll.Enabled = true;

@@ -60,6 +60,22 @@ namespace ASCOM.SkyAlert.Tests
         }
 
         [Fact]
+        public void PollsWhileConnectedAndStopsOnDisconnect()
+        {
+            string path = Station("poll", CelsiusLine, "Pressure: 1013.2 hPa");
+            SaveSetup(path, false);
+            ObservingConditions driver = new ObservingConditions();
+            driver.Connected = true;
+            File.WriteAllText(path.Replace('\\', '/'), CelsiusLine.Replace(" 3.2 ", " 7.5 "));
+            System.Threading.Thread.Sleep(16000);
+            Assert.Equal(7.5, driver.Temperature);
+            driver.Connected = false;
+            System.Threading.Thread.Sleep(16000);
+            Assert.False(driver.Connected);
+            driver.Dispose();
+        }
+
+        [Fact]
         public void RegisterKeepsTheDescriptionAndUnregisterRemovesIt()
         {
             using (Profile profile = new Profile { DeviceType = "ObservingConditions" })
