@@ -217,25 +217,22 @@ namespace ASCOM.SkyAlert.Tests
         public void SetupDialogSavesOnOkOnly()
         {
             string saved = Station("setup-ok", CelsiusLine, "Pressure: 1013.2 hPa");
+            string cancelled = Station("setup-cancel", CelsiusLine, "Pressure: 900 hPa");
             SaveSetup(Station("setup-old", CelsiusLine, "Pressure: 990 hPa"), false);
 
-            ObservingConditions driver = new ObservingConditions();
-            AnswerSetup(driver, saved, true, "cmdOK");
-            driver.Dispose();
-            driver = new ObservingConditions();
-            Assert.True(ObservingConditions.tl.Enabled);
-            driver.Connected = true;
-            Assert.Equal(1013.2, driver.Pressure);
-            driver.Connected = false;
-
-            AnswerSetup(driver, Station("setup-cancel", CelsiusLine, "Pressure: 900 hPa"), false, "cmdCancel");
-            driver.Dispose();
-            driver = new ObservingConditions();
-            Assert.True(ObservingConditions.tl.Enabled);
-            driver.Connected = true;
-            Assert.Equal(1013.2, driver.Pressure);
-            driver.Connected = false;
-            driver.Dispose();
+            // OK saves the trace flag and the path; Cancel then leaves them as OK saved them.
+            foreach (var (path, trace, button) in new[] { (saved, true, "cmdOK"), (cancelled, false, "cmdCancel") })
+            {
+                ObservingConditions driver = new ObservingConditions();
+                AnswerSetup(driver, path, trace, button);
+                driver.Dispose();
+                driver = new ObservingConditions();
+                Assert.True(ObservingConditions.tl.Enabled);
+                driver.Connected = true;
+                Assert.Equal(1013.2, driver.Pressure);
+                driver.Connected = false;
+                driver.Dispose();
+            }
         }
     }
 }
