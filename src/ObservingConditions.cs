@@ -10,6 +10,7 @@ using ASCOM.Utilities;
 using System.IO;
 using System.Timers;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using System.Diagnostics;
 
 namespace ASCOM.SkyAlert
@@ -150,7 +151,8 @@ namespace ASCOM.SkyAlert
       /// </summary>
       public void Dispose()
       {
-        // Clean up the tracelogger and util objects
+        // Clean up the poll timer, the tracelogger and util objects
+        if (tmrPoll != null) tmrPoll.Dispose();
         tl.Enabled = false;
         tl.Dispose();
         tl = null;
@@ -272,8 +274,6 @@ namespace ASCOM.SkyAlert
                   // which at 15 s per poll is a window of about two minutes.
                   gustCount++;
 
-                  this.Connected = true;
-                  this.connectedState = true;
                   FileStream fw = new FileStream(wFile, FileMode.Open, FileAccess.Read);
                       StreamReader srw = new StreamReader(fw);
                       wxcontent = srw.ReadLine();
@@ -336,8 +336,8 @@ namespace ASCOM.SkyAlert
                       hpa = hpa.Replace("hPa", "");
                   }
                   
-                      hpa = hpa = hpa.Replace("[a-z]+", "");
-                      hpa = hpa.Replace("[A-Z]+", "");
+                      hpa = Regex.Replace(hpa, "[a-z]+", "");
+                      hpa = Regex.Replace(hpa, "[A-Z]+", "");
                   if (hpa.Contains("_"))
                   {
                       hpa = hpa.Replace("_", "");
@@ -391,13 +391,12 @@ namespace ASCOM.SkyAlert
       {
         get
           {
-              double dp = Convert.ToDouble(c_dewPoint);
+              double dp = Convert.ToDouble(c_dewPoint, CultureInfo.InvariantCulture);
               
               if (c_tempscale == "F")
               {
-                  // Fahrenheit to Celsius, rounded to 3 places. For example, (50 − 32) × 0.555 =
-                  // 9.99.
-                  dp = (dp - 32.0) * 0.555;
+                  // Fahrenheit to Celsius, rounded to 3 places. For example, (50 − 32) × 5 / 9 = 10.
+                  dp = (dp - 32.0) * 5.0 / 9.0;
                   
               }
               dp = Math.Round(dp,3);
@@ -412,7 +411,7 @@ namespace ASCOM.SkyAlert
       {
         get
           {
-              double hu = Convert.ToDouble(c_humidity);
+              double hu = Convert.ToDouble(c_humidity, CultureInfo.InvariantCulture);
               LogMessage("Humidity", "get {0}", hu);
               return hu;
           }
@@ -427,7 +426,7 @@ namespace ASCOM.SkyAlert
               {
                   // An inHg value is converted to Pa and then to hPa, rounded to 2 places. For
                   // example, 29.92 × 3386.39 = 101320.79 Pa, which gives 1013.21 hPa.
-                  hp = Convert.ToDouble(hpa);
+                  hp = Convert.ToDouble(hpa, CultureInfo.InvariantCulture);
                   if (inches == true)
                   {
                       hp *= 3386.39;
@@ -542,13 +541,13 @@ namespace ASCOM.SkyAlert
       {
           get
           {
-              double st = Convert.ToDouble(c_sky);
+              double st = Convert.ToDouble(c_sky, CultureInfo.InvariantCulture);
               
               if ( c_tempscale == "F")
               {
                   // Same Fahrenheit conversion as DewPoint. For example, 14 °F gives (14 − 32) ×
-                  // 0.555 = −9.99.
-                  st = (st - 32.0)*0.555;
+                  // 5 / 9 = −10.
+                  st = (st - 32.0)*5.0/9.0;
                   
               }
               st = Math.Round(st, 3);
@@ -560,11 +559,11 @@ namespace ASCOM.SkyAlert
       {
           get
           {
-              double temp = Convert.ToDouble(c_amb);
+              double temp = Convert.ToDouble(c_amb, CultureInfo.InvariantCulture);
               if (c_tempscale == "F")
               {
                   // Same Fahrenheit conversion as DewPoint.
-                  temp = (temp - 32.0) * 0.555;
+                  temp = (temp - 32.0) * 5.0 / 9.0;
               }
               temp = Math.Round(temp, 3);
               LogMessage("Temperature", "get {0}", temp);
@@ -640,7 +639,7 @@ namespace ASCOM.SkyAlert
       {
           get
           {
-              double speed = Convert.ToDouble(c_wind);
+              double speed = Convert.ToDouble(c_wind, CultureInfo.InvariantCulture);
               
               if (c_windscale == "M") 
                   {

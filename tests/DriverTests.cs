@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -59,6 +61,9 @@ namespace ASCOM.SkyAlert.Tests
         [Fact]
         public void ConnectReadsTheSavedWeatherFile()
         {
+            // The file's values are dotted whatever the culture the driver runs in.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             IObservingConditions driver = Connect(Station("read", CelsiusLine, "Today\nPressure: 1013.2 hPa\n"));
             Assert.True(driver.Connected);
             Assert.Equal(100, driver.CloudCover);
@@ -74,6 +79,7 @@ namespace ASCOM.SkyAlert.Tests
             Assert.Equal(12, driver.TimeSinceLastUpdate("Temperature"));
             driver.Connected = false;
             driver.Dispose();
+            CultureInfo.CurrentCulture = culture;
         }
 
         [Fact]
@@ -85,9 +91,16 @@ namespace ASCOM.SkyAlert.Tests
             System.Threading.Thread.Sleep(16000);
             Assert.Equal(7.5, driver.Temperature);
             driver.Connected = false;
-            System.Threading.Thread.Sleep(16000);
+            // A tick already on its way when Connected is set to false reads, but connects nothing.
+            driver.timerPoll_Elapsed(null, EventArgs.Empty);
             Assert.False(driver.Connected);
-            driver.Dispose();
+
+            // Neither the disconnected driver nor one disposed while connected reads the file again.
+            ObservingConditions disposed = Connect(path);
+            disposed.Dispose();
+            File.WriteAllText(path.Replace('\\', '/'), CelsiusLine.Replace(" 3.2 ", " 9.0 "));
+            System.Threading.Thread.Sleep(16000);
+            Assert.Equal(new[] { "7.5", "7.5" }, new[] { driver.c_amb, disposed.c_amb });
         }
 
         [Fact]
@@ -95,9 +108,9 @@ namespace ASCOM.SkyAlert.Tests
         {
             ObservingConditions driver = Connect(Station("imperial",
                 "2026-12-13 20:15:02.00 F M 14 50 52 10 80 41 0 0 0 00007 046000.84420 1 1 1 1 0 0", "Pressure: 29.92 in Hg"));
-            Assert.Equal(-9.99, driver.SkyTemperature);
-            Assert.Equal(9.99, driver.Temperature);
-            Assert.Equal(4.995, driver.DewPoint);
+            Assert.Equal(-10, driver.SkyTemperature);
+            Assert.Equal(10, driver.Temperature);
+            Assert.Equal(5, driver.DewPoint);
             Assert.Equal(4.47, driver.WindSpeed);
             Assert.Equal(1013.21, driver.Pressure);
             driver.Connected = false;
