@@ -136,7 +136,7 @@ namespace ASCOM.SkyAlert
       public bool CommandBool(string command, bool raw)
       {
         CheckConnected("CommandBool");
-        string ret = CommandString(command, raw);
+        CommandString(command, raw);
         throw new ASCOM.MethodNotImplementedException("CommandBool");
       }
 
