@@ -355,7 +355,7 @@ namespace ASCOM.SkyAlert
         get
         {
           LogMessage("AveragePeriod", "get - 0");
-          return (double)0;
+          return 0;
         }
         set
         {
