@@ -8,7 +8,7 @@ using System.Linq;
 namespace ASCOM.Utilities
 {
     /// <summary>
-    /// Driver settings, one file a driver: ASCOM/Profile/DeviceType/driverID.txt, a "name=value" line each.
+    /// Driver settings, one file per driver: ASCOM/Profile/DeviceType/driverID.txt, a "name=value" line each.
     /// The driver's description is the value with the empty name.
     /// </summary>
     public class Profile : IDisposable
@@ -57,7 +57,7 @@ namespace ASCOM.Utilities
     }
 
     /// <summary>
-    /// Appends a timed line a message to logFileName, or, when that is empty, to ASCOM/Logs/logFileType.txt.
+    /// Appends a timed line for each message to logFileName, or, when that is empty, to ASCOM/Logs/logFileType.txt.
     /// </summary>
     public class TraceLogger : IDisposable
     {
